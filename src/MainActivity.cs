@@ -26,7 +26,7 @@ namespace Force.Android
     /// Hosts the mode pages and cuts or restores the internet. Lollipop and newer use a local VPN,
     /// and older versions switch Wi-Fi and mobile data directly.
     /// </summary>
-    [Activity(Label = "@string/ApplicationName", ScreenOrientation = ScreenOrientation.Portrait)]
+    [Activity(Label = "@string/ApplicationName", MainLauncher = true, ScreenOrientation = ScreenOrientation.Portrait)]
     public class MainActivity : FragmentActivity
     {
         private ViewPager _viewPager;
