@@ -154,16 +154,19 @@ namespace Force.Android.Tests
             Assert.Contains("== MainActivity ==", Input("back"));
         }
 
-        [Fact]
-        public void LeavingAsksAndRestoresInternet()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void LeavingAsksAndRestoresInternet(bool active)
         {
             Launch();
-            Input("tap st_change_button", "answer OK", "back");
-            Assert.Contains("dialog: Are you sure want to close application? [No] [Yes]", Device.Screen());
-            Assert.Contains("\"Deactivate App\" [x]", Input("answer No"));
-            Assert.Null(Device.Dialog);
+            if (active)
+                Input("tap st_change_button", "answer OK");
+            var screen = Input("back");
+            Assert.Contains("dialog: Are you sure want to close application? [No] [Yes]", screen);
+            Assert.Equal(screen.Replace("dialog: Are you sure want to close application? [No] [Yes]\n", ""), Input("answer No"));
             Input("back", "answer Yes");
-            Assert.Null(Device.Vpn);
+            Assert.True(Device.Online);
             Assert.Null(Device.Top);
         }
     }
