@@ -24,6 +24,10 @@ namespace Force.Android
 
         public int Index => 0;
 
+        public ChatModeFragment()
+        {
+        }
+
         public ChatModeFragment(MainActivity activity)
         {
             _activity = activity;
@@ -125,14 +129,15 @@ namespace Force.Android
                 .AddTestDevice("TEST_DEVICE_ID_2")
                 .Build();
             _mAdView.AdListener = new BannerAdListener(this);
+            _mAdView.Resume();
             _mAdView.LoadAd(adRequest);
         }
 
         public void StopAds()
         {
             // The activity calls this on the outgoing page before starting ads on the incoming
-            // one.
-            _mAdView.Destroy();
+            // one. The banner is paused, not destroyed, so StartAds can load it again.
+            _mAdView.Pause();
         }
 
         private class BannerAdListener : AdListener

@@ -296,8 +296,10 @@ namespace Force.Android
                 wifiManager.SetWifiEnabled(true);
             }
 
-            // Mobile data is turned back on whatever MobileDataEnabled was saved.
-            TurnOnDataConnection(Boolean.True, this);
+            // Before Lollipop mobile data is turned back on only where it was on before the cut. From
+            // Lollipop this stops the VPN.
+            if (_sdkInt >= BuildVersionCodes.Lollipop || state?.MobileDataEnabled == true)
+                TurnOnDataConnection(Boolean.True, this);
         }
 
         private void SavePreferences(InternetState data)
@@ -364,6 +366,7 @@ namespace Force.Android
             {
                 UnbindService(_connection);
                 StopService(_service);
+                _service = null;
                 Toast.MakeText(this, "App deactivating,\nThis might take a while!", ToastLength.Long).Show();
                 Task.Run(af);
             }

@@ -17,6 +17,10 @@ namespace Force.Android
 
         public int Index => 1;
 
+        public MeetingMode()
+        {
+        }
+
         public MeetingMode(MainActivity activity)
         {
             _activity = activity;
@@ -45,12 +49,13 @@ namespace Force.Android
                 .AddTestDevice("TEST_DEVICE_ID_2")
                 .Build();
             _mAdView.AdListener = new BannerAdListener(this);
+            _mAdView.Resume();
             _mAdView.LoadAd(adRequest);
         }
 
         public void StopAds()
         {
-            _mAdView.Destroy();
+            _mAdView.Pause();
         }
 
         private class BannerAdListener : AdListener

@@ -190,9 +190,23 @@ namespace Android.Gms.Ads
 
     public class AdView : ViewGroup
     {
+        private bool _destroyed;
         public AdListener AdListener { get; set; }
-        public void LoadAd(AdRequest request) => AdListener.Load();
-        public void Destroy() { }
+
+        public void LoadAd(AdRequest request)
+        {
+            if (!_destroyed)
+                AdListener.Load();
+        }
+
+        public void Pause() { }
+        public void Resume() { }
+
+        public void Destroy()
+        {
+            _destroyed = true;
+            Visibility = ViewStates.Gone;
+        }
     }
 
     public class InterstitialAd : Object

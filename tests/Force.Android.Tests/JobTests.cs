@@ -84,19 +84,21 @@ namespace Force.Android.Tests
         }
 
         [Theory]
-        [InlineData(19, true)]
-        [InlineData(8, true)]
-        [InlineData(19, false)]
-        public void OlderAndroidSwitchesWifiAndMobileData(int api, bool wifiBefore)
+        [InlineData(19, true, true)]
+        [InlineData(8, true, true)]
+        [InlineData(19, false, true)]
+        [InlineData(19, true, false)]
+        public void OlderAndroidSwitchesWifiAndMobileData(int api, bool wifiBefore, bool dataBefore)
         {
             Assert.Contains("tabs: [Chat Mode]\n", Launch(api));
             Device.Wifi = wifiBefore;
+            Device.MobileData = dataBefore;
             Input("tap st_change_button");
             Assert.False(Device.Wifi || Device.MobileData);
             Assert.Null(Device.Vpn);
             Input("tap st_change_button");
             Assert.Equal(wifiBefore, Device.Wifi);
-            Assert.True(Device.MobileData);
+            Assert.Equal(dataBefore, Device.MobileData);
         }
 
         [Theory]
@@ -112,7 +114,10 @@ namespace Force.Android.Tests
             Assert.False(Device.Online);
             Assert.Contains("\"Activate meeting mode\" [ ]", Input("tap st_change_button"));
             Assert.True(Device.Online);
-            Assert.Contains("help_button", Input("tab 0"));
+            screen = Input("tab 0");
+            Assert.Contains("help_button", screen);
+            Assert.Contains("adView AdView", screen);
+            Assert.Contains("adView AdView", Input("tab 1"));
         }
 
         [Theory]
