@@ -259,7 +259,7 @@ namespace Force.Android
                 RestoreInternet();
                 // The new interstitial is shown as soon as it loads, by InterstitialAdListener.
                 StartInterstitialAds();
-                Task.Run(ac);
+                Task.Run(StartAdsAfterRestore);
             }
         }
 
@@ -368,7 +368,7 @@ namespace Force.Android
                 StopService(_service);
                 _service = null;
                 Toast.MakeText(this, "App deactivating,\nThis might take a while!", ToastLength.Long).Show();
-                Task.Run(af);
+                Task.Run(StartAdsAfterVpnStop);
             }
         }
 
@@ -473,7 +473,7 @@ namespace Force.Android
         /// Waits 6 seconds on a pool thread so the network can come back before the banner reloads.
         /// The view work goes back to the UI thread.
         /// </summary>
-        private void ac()
+        private void StartAdsAfterRestore()
         {
             Java.Lang.Thread.Sleep(6000);
             RunOnUiThread(_currentFragment.StartAds);
@@ -481,7 +481,7 @@ namespace Force.Android
 
         private ICurrentFragment _currentFragment;
 
-        private void af()
+        private void StartAdsAfterVpnStop()
         {
             Java.Lang.Thread.Sleep(6000);
             RunOnUiThread(_currentFragment.StartAds);
