@@ -142,11 +142,11 @@ namespace Force.Android
 
         private class BannerAdListener : AdListener
         {
-            private readonly ChatModeFragment _that;
+            private readonly ChatModeFragment _fragment;
 
-            public BannerAdListener(ChatModeFragment t)
+            public BannerAdListener(ChatModeFragment fragment)
             {
-                _that = t;
+                _fragment = fragment;
             }
 
             public override void OnAdLoaded()
@@ -154,7 +154,7 @@ namespace Force.Android
                 base.OnAdLoaded();
                 // The banner becomes visible only after a load succeeds, so a failed load changes
                 // nothing on screen.
-                _that._mAdView.Visibility = ViewStates.Visible;
+                _fragment._mAdView.Visibility = ViewStates.Visible;
             }
 
             public override void OnAdFailedToLoad(int errorCode)

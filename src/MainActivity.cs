@@ -489,11 +489,11 @@ namespace Force.Android
 
         private class InterstitialAdListener : AdListener
         {
-            private readonly MainActivity _that;
+            private readonly MainActivity _activity;
 
-            public InterstitialAdListener(MainActivity t)
+            public InterstitialAdListener(MainActivity activity)
             {
-                _that = t;
+                _activity = activity;
             }
 
             /// <summary>
@@ -502,7 +502,7 @@ namespace Force.Android
             public override void OnAdLoaded()
             {
                 base.OnAdLoaded();
-                _that.InterstitialAd.Show();
+                _activity.InterstitialAd.Show();
                 return;
             }
 

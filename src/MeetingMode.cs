@@ -60,17 +60,17 @@ namespace Force.Android
 
         private class BannerAdListener : AdListener
         {
-            private readonly MeetingMode _that;
+            private readonly MeetingMode _fragment;
 
-            public BannerAdListener(MeetingMode t)
+            public BannerAdListener(MeetingMode fragment)
             {
-                _that = t;
+                _fragment = fragment;
             }
 
             public override void OnAdLoaded()
             {
                 base.OnAdLoaded();
-                _that._mAdView.Visibility = ViewStates.Visible;
+                _fragment._mAdView.Visibility = ViewStates.Visible;
             }
         }
     }
