@@ -102,8 +102,7 @@ namespace Force.Android
             var pkgAppsList = Activity.PackageManager.QueryIntentActivities(mainIntent, 0).ToList();
             // Matches launcher activities whose task affinity contains the given text. The first
             // match in query order wins, and null means nothing matched.
-            var resolveInfo = pkgAppsList.FirstOrDefault(j => j.ActivityInfo?.TaskAffinity?.Contains(packageName) == true);
-            return resolveInfo;
+            return pkgAppsList.FirstOrDefault(j => j.ActivityInfo?.TaskAffinity?.Contains(packageName) == true);
         }
 
         private void LaunchApp(ResolveInfo app)

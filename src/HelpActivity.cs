@@ -33,8 +33,7 @@ namespace Force.Android
 
         private void YoutubeLinkOnClick(object sender, System.EventArgs eventArgs)
         {
-            var url = string.Empty;
-            url = "https://www.youtube.com/watch?v=PGhP1oRQCdQ";
+            var url = "https://www.youtube.com/watch?v=PGhP1oRQCdQ";
             StartActivity(new Intent(Intent.ActionView, Uri.Parse(url)));
         }
 

@@ -199,7 +199,7 @@ namespace Force.Android
         {
             var builder = new AlertDialog.Builder(this);
             builder.SetMessage("Are you sure want to close application?");
-            builder.SetNegativeButton("No", (sender, args) => { return; });
+            builder.SetNegativeButton("No", (sender, args) => { });
             builder.SetPositiveButton("Yes", (sender, args) =>
             {
                 Finish();
@@ -503,13 +503,11 @@ namespace Force.Android
             {
                 base.OnAdLoaded();
                 _activity.InterstitialAd.Show();
-                return;
             }
 
             public override void OnAdFailedToLoad(int errorCode)
             {
                 base.OnAdFailedToLoad(errorCode);
-                return;
             }
 
             public override void OnAdClosed()
