@@ -76,7 +76,7 @@ namespace Force.Android
         {
             try
             {
-                var whatsAppPackage = GetInstalledPackages(MainActivity.WhatsApp);
+                var whatsAppPackage = GetInstalledPackage(MainActivity.WhatsApp);
                 if (whatsAppPackage != null)
                 {
                     LaunchApp(whatsAppPackage);
@@ -95,7 +95,7 @@ namespace Force.Android
             }
         }
 
-        private ResolveInfo GetInstalledPackages(string packageName)
+        private ResolveInfo GetInstalledPackage(string packageName)
         {
             var mainIntent = new Intent(Intent.ActionMain, null);
             mainIntent.AddCategory(Intent.CategoryLauncher);
